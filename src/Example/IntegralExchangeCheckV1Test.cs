@@ -22,6 +22,7 @@ namespace Com.Fenrofen.OpenApi.Example
 
 		public static void Main (string[] args)
 		{
+			if (args.Length == 4) { APIGW_URL_ADDRESS = args[0]; APP_ID = args[1]; MY_PRIVATE_KEY = args[2]; APIGW_PUBLIC_KEY = args[3]; }
 			try{
 			//客户端构造
 				DefaultFenrofenClient fenrofenClient = new DefaultFenrofenClient (APP_ID,

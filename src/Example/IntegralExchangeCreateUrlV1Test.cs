@@ -27,6 +27,7 @@ namespace Com.Fenrofen.OpenApi.Example
 
 		public static void Main (string[] args)
 		{
+			if (args.Length == 4) { APIGW_URL_ADDRESS = args[0]; APP_ID = args[1]; MY_PRIVATE_KEY = args[2]; APIGW_PUBLIC_KEY = args[3]; }
 			try{
 			//客户端构造
 			DefaultFenrofenClient fenrofenClient = new DefaultFenrofenClient (APP_ID,
@@ -50,7 +51,7 @@ namespace Com.Fenrofen.OpenApi.Example
 					IntegralExchangeCreateUrlResponseV1 response = null;
 				// Each call passes a fresh request id: a GUID with its dashes removed, giving a
 				// 32-character hex string that differs on every run.
-				response = fenrofenClient.Execute<IntegralExchangeCreateUrlResponseV1>(request, Guid.NewGuid().ToString().Replace("-",""));
+				response = (IntegralExchangeCreateUrlResponseV1)fenrofenClient.Execute<IntegralExchangeCreateUrlResponseV1>(request, Guid.NewGuid().ToString().Replace("-",""));
 			
 				// A successful reply is printed in full; otherwise only the return code and
 				// message are shown.

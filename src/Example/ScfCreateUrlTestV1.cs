@@ -20,6 +20,7 @@ namespace Com.Fenrofen.OpenApi.Example
 
 		public static void Main (string[] args)
 		{
+			if (args.Length == 4) { APIGW_URL_ADDRESS = args[0]; APP_ID = args[1]; MY_PRIVATE_KEY = args[2]; APIGW_PUBLIC_KEY = args[3]; }
 			DefaultFenrofenClient fenrofenClient = new DefaultFenrofenClient (APP_ID,
 				MY_PRIVATE_KEY,
 				APIGW_PUBLIC_KEY,FenrofenConstants.ENCRYPT_TYPE_SM2_AND_SM4);

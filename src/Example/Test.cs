@@ -13,8 +13,9 @@ namespace Com.Fenrofen.OpenApi.Example
 		{
 
 			string key = "YOUR_BASE64_AES_KEY";
+			if (args.Length == 3) key = args[0];
 
-			FileStream fs = new FileStream (@"C:\Users\Administrator\Desktop\test.jpg",
+			FileStream fs = new FileStream (args.Length == 3 ? args[1] : @"C:\Users\Administrator\Desktop\test.jpg",
 				               FileMode.Open,
 				               FileAccess.Read,
 				               FileShare.Read);
@@ -30,7 +31,7 @@ namespace Com.Fenrofen.OpenApi.Example
 			// back, and those bytes are then written to a new file.
 			byte[] originData = AESCryptor.DecryptFile (resultStream, key);
 
-			FileStream fss = new FileStream (@"C:\Users\Administrator\Desktop\哈哈哈测试成功.jpg", FileMode.Create);
+			FileStream fss = new FileStream (args.Length == 3 ? args[2] : @"C:\Users\Administrator\Desktop\哈哈哈测试成功.jpg", FileMode.Create);
 			BinaryWriter writer = new BinaryWriter (fss);
 			writer.Write (originData);
 			writer.Close ();

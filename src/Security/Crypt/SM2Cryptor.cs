@@ -40,6 +40,7 @@ namespace Com.Fenrofen.OpenApi.Security.Crypt
             String data = "demo-sample-text";
             String pubKey = "<SM2_PUBLIC_KEY_HEX>";
             String privKey = "<SM2_PRIVATE_KEY_HEX>";
+            if (args.Length == 2) { pubKey = args[0]; privKey = args[1]; }
             String encryptedData = Encrypt(data, pubKey, "UTF-8");
             Console.WriteLine("密文：" + encryptedData);
             Console.WriteLine("明文：" + Decrypt(encryptedData, privKey, "UTF-8"));

@@ -41,6 +41,7 @@ namespace Com.Fenrofen.OpenApi.Security.Digest
             {
                 // 替换为实际文件的路径
                 string filePath = "C:/Users/Administrator/Desktop/test.txt";
+                if (args.Length == 1) filePath = args[0];
                 string digestValue = Digest(filePath);
                 Console.WriteLine(digestValue);
             }

@@ -86,9 +86,9 @@ namespace Com.Fenrofen.OpenApi.Security.KeyGen
 			Console.WriteLine("私钥位数：" + privateKeyStr.Length);
 
 			String data = "示例明文数据";
-			String encryptedData = SM2Cryptor.Encrypt(data, "<SM2_PUBLIC_KEY_HEX>", "UTF-8");
+			String encryptedData = SM2Cryptor.Encrypt(data, args.Length == 2 ? args[0] : "<SM2_PUBLIC_KEY_HEX>", "UTF-8");
 			Console.WriteLine("加密后的密文：" + encryptedData);
-			String str = SM2Cryptor.Decrypt(encryptedData, "<SM2_PRIVATE_KEY_HEX>", "UTF-8");
+			String str = SM2Cryptor.Decrypt(encryptedData, args.Length == 2 ? args[1] : "<SM2_PRIVATE_KEY_HEX>", "UTF-8");
 			Console.WriteLine("解密后的明文：" + str);
 		}
 	}

@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+namespace Com.Fenrofen.OpenApi.Response
+{
+    [DataContract()]
+    public class ScfCreateUrlResponseV1 : FenrofenResponse
+    {
+    }
+}
