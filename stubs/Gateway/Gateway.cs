@@ -57,7 +57,8 @@ namespace Com.Fenrofen.OpenApi.Stubs
                     ["biz_state"] = "S", ["rsp_code"] = "0", ["rsp_msg"] = "", ["ref_msg_id"] = fields.GetValueOrDefault(FenrofenConstants.MSG_ID)
                 };
                 string key = null;
-                byte[] file = null;
+                bool download = context.Request.Path.Value.Contains("/download");
+                byte[] file = Array.Empty<byte>();
                 try
                 {
                     if (!FenrofenSignature.Verify(encryptType, WebUtils.BuildOrderedSignStr(context.Request.Path, fields), appPublicKey, charset, sign))
@@ -79,7 +80,7 @@ namespace Com.Fenrofen.OpenApi.Stubs
                         }
                         files[form.Files[0].FileName] = content;
                     }
-                    if (context.Request.Path.Value.Contains("/download"))
+                    if (download)
                     {
                         string bizContent = fields.GetValueOrDefault(FenrofenConstants.BIZ_CONTENT_KEY) ?? fields[FenrofenConstants.BIZ_CONTENT];
                         byte[] content = files[(string)JObject.Parse(bizContent)["file_name"]];
@@ -105,7 +106,7 @@ namespace Com.Fenrofen.OpenApi.Stubs
                 }
                 string reply = "{\"" + FenrofenConstants.RESPONSE_BIZ_CONTENT + "\":" + body + ",\"" + FenrofenConstants.SIGN + "\":\""
                     + FenrofenSignature.Sign(encryptType, body, privateKey, charset) + "\"}";
-                if (file == null)
+                if (!download)
                 {
                     await context.Response.WriteAsync(reply);
                     return;
