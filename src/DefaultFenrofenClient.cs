@@ -240,8 +240,7 @@ namespace Com.Fenrofen.OpenApi
 
                 try
                 {
-                    // The stream is not disposed here; the file stays open until finalization.
-                    FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+                    using FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
                     byte[] out2 = FenrofenEncrypt.EncryptFile(file,encryptKey,encryptType);
                     fileItem.SetContent(out2);
                 }

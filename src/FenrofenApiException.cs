@@ -14,10 +14,7 @@ namespace Com.Fenrofen.OpenApi
 
         }
 
-        /// <summary>
-        /// The message is kept only in errMsg; base Message is left at the framework default.
-        /// </summary>
-        public FenrofenApiException(string message) : base()
+        public FenrofenApiException(string message) : base(message)
         {
             this.errMsg = message;
         }

@@ -85,6 +85,10 @@ namespace Com.Fenrofen.OpenApi.Tests
             AsymmetricCipherKeyPair keyPair = SM2KeyGen.GenSM2KeyPair();
             string cipher = SM2Cryptor.Encrypt("示例明文数据", SM2KeyGen.GetPublicKeyStr(keyPair), CHARSET_UTF8);
             Assert.Equal("示例明文数据", SM2Cryptor.Decrypt(cipher, SM2KeyGen.GetPrivateKeyStr(keyPair), CHARSET_UTF8));
+            // 64 hex characters whose first byte, c6, has the high bit set.
+            string privateKey = Key(ENCRYPT_TYPE_SM2_AND_SM4, "app.key").Substring(2);
+            cipher = SM2Cryptor.Encrypt("示例明文数据", Key(ENCRYPT_TYPE_SM2_AND_SM4, "app.pub"), CHARSET_UTF8);
+            Assert.Equal("示例明文数据", SM2Cryptor.Decrypt(cipher, privateKey, CHARSET_UTF8));
             string key = SM4KeyGen.GenSM4Key();
             Assert.Equal("示例明文数据", SM4Cryptor.Decrypt(SM4Cryptor.Encrypt("示例明文数据", key, CHARSET_UTF8), key, CHARSET_UTF8));
         }

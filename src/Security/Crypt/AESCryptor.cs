@@ -52,7 +52,7 @@ namespace Com.Fenrofen.OpenApi.Security.Crypt
 				int extractLength = paddedBufferedBlockCipher.DoFinal(outputByte, length);
 				byte[] decryptBytes2 = new byte[length + extractLength];
 				Array.Copy(outputByte, 0, decryptBytes2, 0, decryptBytes2.Length);
-				string changeCharset = Encoding.UTF8.GetString(decryptBytes2, 0, decryptBytes2.Length);
+				string changeCharset = Encoding.GetEncoding(charset).GetString(decryptBytes2, 0, decryptBytes2.Length);
 				return changeCharset;
 			}
 			catch (Exception ex)

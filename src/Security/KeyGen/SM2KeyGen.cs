@@ -65,7 +65,7 @@ namespace Com.Fenrofen.OpenApi.Security.KeyGen
 		{
 			X9ECParameters parameters = GMNamedCurves.GetByOid(GMObjectIdentifiers.sm2p256v1);
 			ECDomainParameters ecDomain = new ECDomainParameters(parameters);
-			BigInteger bigInteger = new BigInteger(Hex.Decode(Encoding.UTF8.GetBytes(privateKey)));
+			BigInteger bigInteger = new BigInteger(1, Hex.Decode(Encoding.UTF8.GetBytes(privateKey)));
 			return new ECPrivateKeyParameters(bigInteger, ecDomain);
 		}
 
