@@ -48,11 +48,11 @@ namespace Com.Fenrofen.OpenApi
         /// <summary>
         /// Uses UTF-8, JSON and the default RSA and AES type.
         /// </summary>
-        public DefaultFenrofenClient(string appId, string privateKey, string fenrofenPulicKey)
-            : this(appId, privateKey, FenrofenConstants.CHARSET_UTF8, FenrofenConstants.FORMAT_JSON, fenrofenPulicKey, null)
+        public DefaultFenrofenClient(string appId, string privateKey, string fenrofenPublicKey)
+            : this(appId, privateKey, FenrofenConstants.CHARSET_UTF8, FenrofenConstants.FORMAT_JSON, fenrofenPublicKey, null)
         { }
-        public DefaultFenrofenClient(string appId, string privateKey, string fenrofenPulicKey, string encryptType)
-            : this(appId, privateKey, FenrofenConstants.CHARSET_UTF8, FenrofenConstants.FORMAT_JSON, fenrofenPulicKey, encryptType, null)
+        public DefaultFenrofenClient(string appId, string privateKey, string fenrofenPublicKey, string encryptType)
+            : this(appId, privateKey, FenrofenConstants.CHARSET_UTF8, FenrofenConstants.FORMAT_JSON, fenrofenPublicKey, encryptType, null)
         { }
 
         /// <summary>
@@ -127,9 +127,9 @@ namespace Com.Fenrofen.OpenApi
                         responseJson = WebUtils.GetResponseJson(request.GetServiceUrl(), param, charset);
                     }
                 }
-                catch (IOException Ex)
+                catch (IOException ex)
                 {
-                    throw new FenrofenApiException(500, "api connect host err", Ex);
+                    throw new FenrofenApiException(500, "api connect host err", ex);
                 }
             }
             else
@@ -201,8 +201,7 @@ namespace Com.Fenrofen.OpenApi
                 {
                     throw new ArgumentNullException("request need be encrypted, encrypt type, encrypt policy and encrypt key can not be null.");
                 }
-                string isEncrypt = "true";
-                param.Add(FenrofenConstants.IS_ENCRYPT, isEncrypt);
+                param.Add(FenrofenConstants.IS_ENCRYPT, "true");
             }
             else
             {
@@ -241,8 +240,7 @@ namespace Com.Fenrofen.OpenApi
                 try
                 {
                     using FileStream file = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
-                    byte[] out2 = FenrofenEncrypt.EncryptFile(file,encryptKey,encryptType);
-                    fileItem.SetContent(out2);
+                    fileItem.SetContent(FenrofenEncrypt.EncryptFile(file,encryptKey,encryptType));
                 }
                 catch (IOException ex)
                 {
@@ -279,13 +277,11 @@ namespace Com.Fenrofen.OpenApi
             else if (string.Equals(FenrofenConstants.FORMAT_JSON, format))
             {
                 //使用json.net 序列化bizContent，解决biz_content中重复出现相同属性无法mapping到biz_content
-                string strBizContent;
                 JsonSerializerSettings setting = new JsonSerializerSettings
                 {
                     NullValueHandling = NullValueHandling.Ignore
                 };
-                strBizContent = JsonConvert.SerializeObject(request.GetBizContent(), Formatting.None, setting);
-                return strBizContent;
+                return JsonConvert.SerializeObject(request.GetBizContent(), Formatting.None, setting);
             }
             else
             {
@@ -312,13 +308,13 @@ namespace Com.Fenrofen.OpenApi
 
             int contentIndex = respStr.IndexOf(FenrofenConstants.RESPONSE_BIZ_CONTENT) + FenrofenConstants.RESPONSE_BIZ_CONTENT.Length + 2;
 
-            int contentEndCommaBsIndex = respStr.LastIndexOf(",");
+            int contentEndCommaIndex = respStr.LastIndexOf(",");
             // The +3 skips the quote, colon and opening quote, so the sign value starts at the
             // next character.
             int fenrofenSignIndex = respStr.LastIndexOf(FenrofenConstants.SIGN + "\"") + FenrofenConstants.SIGN.Length + 3;
             int fenrofenSignEndIndex = respStr.LastIndexOf("\"");
 
-            bizContentStr = respStr.Substring(contentIndex, contentEndCommaBsIndex - contentIndex);
+            bizContentStr = respStr.Substring(contentIndex, contentEndCommaIndex - contentIndex);
             fenrofenSign = respStr.Substring(fenrofenSignIndex, fenrofenSignEndIndex - fenrofenSignIndex);
             if (request is FenrofenDownloadEncryptRequest<T>)
             {
@@ -348,9 +344,9 @@ namespace Com.Fenrofen.OpenApi
                         // Drops the opening and closing quotes of the JSON string.
                         bizContentStr = FenrofenEncrypt.SymmetricalDecrypt(bizContentStr.Substring(1, bizContentStr.Length - 2), encryptType, encryptKey, charset);
                     }
-                    catch (Exception Ex)
+                    catch (Exception ex)
                     {
-                        throw new Exception("response can not decrypt. response: " + respStr, Ex);
+                        throw new Exception("response can not decrypt. response: " + respStr, ex);
                     }
                 }
             }
@@ -365,9 +361,9 @@ namespace Com.Fenrofen.OpenApi
                     rsp = jsonSerializer.ReadObject(memStream) as FenrofenResponse;
 
                 }
-                catch (Exception Ex)
+                catch (Exception ex)
                 {
-                    throw new Exception("---------- respBizContentStr: " + bizContentStr, Ex);
+                    throw new Exception("---------- respBizContentStr: " + bizContentStr, ex);
                 }
             }
             return rsp;

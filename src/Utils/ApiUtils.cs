@@ -11,7 +11,7 @@ namespace Com.Fenrofen.OpenApi.Utils
         /// Same positional cut as the response parser, but uses the notify content key and always
         /// RSA for verification.
         /// </summary>
-        public static Object ParseNotifyJsonWithFenrofenSign(String notifyStr, String charset, String APIGW_PUBLIC_KEY, Type T)
+        public static Object ParseNotifyJsonWithFenrofenSign(String notifyStr, String charset, String fenrofenPublicKey, Type responseClass)
         {
             String notifyContentJsonStr;
             String sign;
@@ -20,11 +20,11 @@ namespace Com.Fenrofen.OpenApi.Utils
             {
                 int contentIndex = notifyStr.IndexOf(FenrofenConstants.NOTIFY_BIZ_CONTENT) + FenrofenConstants.NOTIFY_BIZ_CONTENT.Length + 2;
 
-                int contentEndCommaBsIndex = notifyStr.LastIndexOf(",");
+                int contentEndCommaIndex = notifyStr.LastIndexOf(",");
                 int fenrofenSignIndex = notifyStr.LastIndexOf(FenrofenConstants.SIGN + "\"") + FenrofenConstants.SIGN.Length + 3;
                 int fenrofenSignEndIndex = notifyStr.LastIndexOf("\"");
 
-                notifyContentJsonStr = notifyStr.Substring(contentIndex, contentEndCommaBsIndex - contentIndex);
+                notifyContentJsonStr = notifyStr.Substring(contentIndex, contentEndCommaIndex - contentIndex);
                 sign = notifyStr.Substring(fenrofenSignIndex, fenrofenSignEndIndex - fenrofenSignIndex);
 
             }
@@ -33,22 +33,22 @@ namespace Com.Fenrofen.OpenApi.Utils
                 throw new Exception(string.Concat("notify_biz_content is not format json. notifyStr :\n", notifyStr), e);
             }
             // Verification happens before deserialization, so an unverified body is never mapped.
-            if (!RSASignature.Verify(notifyContentJsonStr, APIGW_PUBLIC_KEY, charset, sign))
+            if (!RSASignature.Verify(notifyContentJsonStr, fenrofenPublicKey, charset, sign))
             {
                 throw new Exception("Fenrofen sign verify not passed.");
             }
             try
             {
-                using (MemoryStream memStream2 = new MemoryStream(System.Text.Encoding.GetEncoding(charset).GetBytes(notifyContentJsonStr)))
+                using (MemoryStream memStream = new MemoryStream(System.Text.Encoding.GetEncoding(charset).GetBytes(notifyContentJsonStr)))
                 {
-                    var jsonSerializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(T);
-                    FenrofenResponse rsp = (FenrofenResponse)jsonSerializer.ReadObject(memStream2);
+                    var jsonSerializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(responseClass);
+                    FenrofenResponse rsp = (FenrofenResponse)jsonSerializer.ReadObject(memStream);
                     return rsp;
                 }
             }
             catch (Exception e)
             {
-                throw new Exception(string.Concat("notify_biz_content can not transform to defined class. response: ", notifyStr, " defined class name: ", T), e);
+                throw new Exception(string.Concat("notify_biz_content can not transform to defined class. response: ", notifyStr, " defined class name: ", responseClass), e);
             }
         }
 
