@@ -50,10 +50,9 @@ namespace Com.Fenrofen.OpenApi.Security.Crypt
 				byte[] outputByte = new byte[paddedBufferedBlockCipher.GetOutputSize(encryptBytes.Length)];
 				int length = paddedBufferedBlockCipher.ProcessBytes(encryptBytes, 0, encryptBytes.Length, outputByte, 0);
 				int extractLength = paddedBufferedBlockCipher.DoFinal(outputByte, length);
-				byte[] decryptBytes2 = new byte[length + extractLength];
-				Array.Copy(outputByte, 0, decryptBytes2, 0, decryptBytes2.Length);
-				string changeCharset = Encoding.GetEncoding(charset).GetString(decryptBytes2, 0, decryptBytes2.Length);
-				return changeCharset;
+				byte[] decryptBytes = new byte[length + extractLength];
+				Array.Copy(outputByte, 0, decryptBytes, 0, decryptBytes.Length);
+				return Encoding.GetEncoding(charset).GetString(decryptBytes, 0, decryptBytes.Length);
 			}
 			catch (Exception ex)
 			{
@@ -70,13 +69,13 @@ namespace Com.Fenrofen.OpenApi.Security.Crypt
 				CbcBlockCipher cbcBlockCipher = new CbcBlockCipher(new AesEngine());
 				PaddedBufferedBlockCipher paddedBufferedBlockCipher = new PaddedBufferedBlockCipher(cbcBlockCipher, new Pkcs7Padding());
 				paddedBufferedBlockCipher.Init(false, keyParameter);
-				byte[] encryptBytes = new byte[paddedBufferedBlockCipher.GetOutputSize(content.Length)];
-				int num = paddedBufferedBlockCipher.ProcessBytes(content, 0, content.Length, encryptBytes, 0);
-				int decryptBytes = paddedBufferedBlockCipher.DoFinal(encryptBytes, num);
-				byte[] decryptBytes2 = new byte[num + decryptBytes];
-				decryptBytes2 = encryptBytes.Take(decryptBytes2.Length).ToArray();
-				string changeCharset2 = Encoding.UTF8.GetString(decryptBytes2, 0, decryptBytes2.Length);
-				changeCharset = Encoding.GetEncoding(charset).GetBytes(changeCharset2);
+				byte[] outputByte = new byte[paddedBufferedBlockCipher.GetOutputSize(content.Length)];
+				int length = paddedBufferedBlockCipher.ProcessBytes(content, 0, content.Length, outputByte, 0);
+				int extractLength = paddedBufferedBlockCipher.DoFinal(outputByte, length);
+				byte[] decryptBytes = new byte[length + extractLength];
+				decryptBytes = outputByte.Take(decryptBytes.Length).ToArray();
+				string decryptText = Encoding.UTF8.GetString(decryptBytes, 0, decryptBytes.Length);
+				changeCharset = Encoding.GetEncoding(charset).GetBytes(decryptText);
 			}
 			catch (Exception ex)
 			{
