@@ -22,32 +22,32 @@ namespace Com.Fenrofen.OpenApi.Example
 			Console.WriteLine ("原文长度" + fs.Length);
 			// The whole file is encrypted into memory, and the ciphertext length is printed to
 			// compare with the source length.
-			byte[] encryResultData = AESCryptor.EncryptFile (fs, key);
-			Console.WriteLine ("密文长度" + encryResultData.Length);
+			byte[] encryptedData = AESCryptor.EncryptFile (fs, key);
+			Console.WriteLine ("密文长度" + encryptedData.Length);
 
 
-			Stream resultStream = new MemoryStream (encryResultData);
+			Stream resultStream = new MemoryStream (encryptedData);
 			// Decryption must use the same Base64 key as encryption to get the original bytes
 			// back, and those bytes are then written to a new file.
 			byte[] originData = AESCryptor.DecryptFile (resultStream, key);
 
-			FileStream fss = new FileStream (args.Length == 3 ? args[2] : @"C:\Users\Administrator\Desktop\哈哈哈测试成功.jpg", FileMode.Create);
-			BinaryWriter writer = new BinaryWriter (fss);
+			FileStream originFile = new FileStream (args.Length == 3 ? args[2] : @"C:\Users\Administrator\Desktop\哈哈哈测试成功.jpg", FileMode.Create);
+			BinaryWriter writer = new BinaryWriter (originFile);
 			writer.Write (originData);
 			writer.Close ();
-			fss.Close ();
+			originFile.Close ();
 
 
 			// Generates a random 256-bit key and prints it in Base64, the form the key string
 			// above expects.
-			AesCryptoServiceProvider aes2 = new AesCryptoServiceProvider ();
+			AesCryptoServiceProvider aes = new AesCryptoServiceProvider ();
 			{
 				// 设定加密算法的密钥长度为256位
-				aes2.KeySize = 256;
+				aes.KeySize = 256;
 				// 密钥值
-				aes2.GenerateKey ();
+				aes.GenerateKey ();
 			}
-			Console.WriteLine (Convert.ToBase64String (aes2.Key));
+			Console.WriteLine (Convert.ToBase64String (aes.Key));
 			Console.WriteLine ("--------------------------");
 		}
 	}
